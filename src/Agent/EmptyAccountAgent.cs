@@ -1,0 +1,7 @@
+namespace CoreKit.Agent
+{
+    public class EmptyAccountAgent : BaseAccountAgent
+    {
+        public override bool SdkInited => true;
+    }
+}

@@ -1,0 +1,7 @@
+namespace CoreKit.Agent
+{
+    public class EmptySpecialAgent : BaseSpecialAgent
+    {
+        public override bool SdkInited => true;
+    }
+}

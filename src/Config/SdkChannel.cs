@@ -1,0 +1,38 @@
+using CoreKit.Agent;
+using CoreKit.Module.PrivacyPolicy;
+using CoreKit.Module.RealName;
+using CoreKit.Sdk;
+using CoreKit.Sdk.Agent.Param;
+using CoreKit.Sdk.Module.Platform.LoginAndRegister;
+using CoreKit.Sdk.Module.Platform.Profile;
+using CoreKit.Util;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using UnityEngine;
+
+namespace CoreKit.Config
+{
+    /// <summary>
+    /// Channels compare equal regardless of case, while Name keeps the original casing.
+    /// </summary>
+    public class SdkChannel : System.IEquatable<SdkChannel>
+    {
+        private string channel;
+
+        public SdkChannel(string channel)
+        {
+            Name = channel;
+            this.channel = channel.ToLower();
+        }
+
+        public string Name { get; set; }
+
+        public bool Equals(SdkChannel other)
+        {
+            // Throws when other is null. GetHashCode and object.Equals are not overridden, so hash
+            // collections do not use this equality.
+            return channel == other.channel;
+        }
+    }
+}
