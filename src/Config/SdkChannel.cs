@@ -1,10 +1,6 @@
 using CoreKit.Agent;
-using CoreKit.Module.PrivacyPolicy;
-using CoreKit.Module.RealName;
 using CoreKit.Sdk;
 using CoreKit.Sdk.Agent.Param;
-using CoreKit.Sdk.Module.Platform.LoginAndRegister;
-using CoreKit.Sdk.Module.Platform.Profile;
 using CoreKit.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,3 @@
-using CoreKit.Logger;
 using System;
 using System.Collections.Generic;
 using System.Linq;

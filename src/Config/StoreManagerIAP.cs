@@ -1,4 +1,3 @@
-using CoreKit.BuildManager;
 using System.Collections.Generic;
 using UnityEngine;
 

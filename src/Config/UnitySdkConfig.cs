@@ -1,4 +1,3 @@
-using CoreKit.Logger;
 using CoreKit.Util;
 using System.Collections.Generic;
 using System.IO;
