@@ -146,6 +146,9 @@ namespace CoreKit.Agent {
             CreateAgentsFromList(build.payAgentConfigs, out _payAgents);
             CreateAgentsFromList(build.adAgentConfigs, out _adAgents);
             CreateAgentsFromList(build.specialAgentConfigs, out _specialAgents);
+            var nativeAgent = new GameObject();
+            nativeAgent.transform.parent = transform;
+            _agents.Add(nativeAgent.AddComponent<BaseNativeAgent>());
             unityAgentsCreated = true;
             LinkAgentsAndInit();
         }
@@ -340,13 +343,13 @@ namespace CoreKit.Agent {
 
         // 是否退出游戏
         public bool callCanShowExitDialog() {
-            // Always false here; the special agent's callCanShowExitDialog is not consulted.
-            return false;
+            // Answered by the first special agent.
+            return Special.callCanShowExitDialog();
         }
 
         // old compact
         public string callGetChannelId() {
-            return "";
+            return Special.callGetChannelId();
         }
 
         public string callGetChannelTag() {

@@ -18,10 +18,11 @@ namespace UnityEngine
 
         internal static float Now => (float)clock.Elapsed.TotalSeconds;
 
-        /// <summary>Calls every [RuntimeInitializeOnLoadMethod] method of the loaded assemblies.</summary>
+        /// <summary>Calls every [RuntimeInitializeOnLoadMethod] method of the loaded script assemblies.</summary>
         public static void Boot()
         {
             var methods = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == typeof(EngineHost).Assembly.GetName().Name))
                 .SelectMany(LoadableTypes)
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false));
