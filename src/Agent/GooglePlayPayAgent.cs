@@ -114,6 +114,7 @@ namespace CoreKit.Agent
 
         public void callRestoreOrder(ParamPay paramPay)
         {
+            Call("callRestoreOrder", paramPay.orderId, paramPay.productId);
         }
     }
 }

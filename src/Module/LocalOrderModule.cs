@@ -94,6 +94,7 @@ namespace CoreKit.Module
             // 标记这个订单是开始了的，但是还没有返回结果；如果游戏中途重启，那么进来会查询这个订单是否成功
             record.isPending = true;
             orders.Add(record);
+            Save();
         }
 
         /// <summary>
@@ -105,6 +106,7 @@ namespace CoreKit.Module
             var info = GetOrder(paramPay.orderId);
             info.isPending = false;
             info.isPayed = true;
+            Save();
         }
 
         private LocalOrderInfo GetOrder(string id)
@@ -112,8 +114,13 @@ namespace CoreKit.Module
             return orders.Find(order => order.orderId == id);
         }
 
+        /// <summary>
+        /// Asks each pay agent that can restore a single order to restore this one; the answer
+        /// comes back as recvRestoreOrder.
+        /// </summary>
         public void CheckOrder(string orderId){
-			
+            var paramPay = new ParamPay { orderId = orderId, productId = GetOrder(orderId)?.productName };
+            AgentHub.Instance.GetInterfaces<ISdkRestore>().ForEach(agent => agent.callRestoreOrder(paramPay));
         }
 
         void Save()
@@ -125,9 +132,8 @@ namespace CoreKit.Module
         {
             try
             {
-                // A missing file or null JSON can leave orders null, and OrderHistoryPanel checks
-                // for that.
-                orders = JsonUtil.LoadJson<List<LocalOrderInfo>>(HistoryOrderPath);
+                // A missing file or null JSON keeps the empty list.
+                orders = JsonUtil.LoadJson<List<LocalOrderInfo>>(HistoryOrderPath) ?? orders;
             }
             catch(Exception e)
             {
