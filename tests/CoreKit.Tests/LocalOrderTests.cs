@@ -17,7 +17,7 @@ namespace CoreKit.Tests
         static string HistoryPath => Path.Combine(Application.persistentDataPath, "historyOrders");
 
         /// <summary>The module as the game finds it after a restart: loaded again from its file.</summary>
-        public static LocalOrderModule Restart(string fileContent = null)
+        internal static LocalOrderModule Restart(string fileContent = null)
         {
             if (fileContent == null) File.Delete(HistoryPath);
             else File.WriteAllText(HistoryPath, fileContent);
@@ -30,7 +30,7 @@ namespace CoreKit.Tests
             return LocalOrderModule.Instance;
         }
 
-        public static void RunFrames(double seconds)
+        internal static void RunFrames(double seconds)
         {
             var clock = Stopwatch.StartNew();
             do
