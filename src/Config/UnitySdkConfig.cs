@@ -95,6 +95,11 @@ namespace CoreKit.Config
         public List<string> GetAndroidDependencies()
         {
             List<string> result=new List<string>();
+            var config = UnitySdkConfig.GetConfig(sdkType);
+            if (config)
+            {
+                result.AddRange(config.gradleDependencies);
+            }
             return result;
         }
 
