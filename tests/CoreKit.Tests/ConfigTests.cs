@@ -37,7 +37,7 @@ namespace CoreKit.Tests
             Assert.Equal("GooglePlay", Assert.IsType<NativePaymentType>(loaded.Distro.PayTypes.Single()).Type);
             Assert.Equal(UniversalSdkType.Google, loaded.GetDefaultGrantTypeKey());
             Assert.Equal(UniversalSdkType.Google, loaded.GetDefaultPayTypeKey());
-            Assert.NotEqual(File.ReadAllBytes(Hub.ConfigPath)[0], (byte)'{');
+            Assert.NotEqual((byte)'{', File.ReadAllBytes(Hub.ConfigPath)[0]);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace CoreKit.Tests
     public class PayAgentTests
     {
         [Fact]
-        public void PaySendsPriceAsTextAndResultsRaiseOnPayWithState()
+        public async Task PaySendsPriceAsTextAndResultsRaiseOnPayWithState()
         {
             var hub = Hub.Boot(Hub.Pay(UnityPayAgent.AndroidPayAgent));
             var results = new List<(string, string, PayState)>();
@@ -27,7 +27,7 @@ namespace CoreKit.Tests
             Assert.Equal(new object[] { "o1", "gem_10", "Gems", "600", "x" }, Hub.Calls("callPay").Single().args);
             Assert.Equal(new object[] { "t1" }, Hub.Calls("callConfirmPaySuccess").Single().args);
             Assert.Equal(new[] { ("o1", "gem_10", PayState.Success), ("o2", null, PayState.Fail), ("o3", "p3", PayState.Cancel), ("o4", "p4", PayState.Unknown) }, results);
-            var prePay = hub.Pay.callPrePayInfo().Result;
+            var prePay = await hub.Pay.callPrePayInfo();
             Assert.Equal((PayWayOptionType.Select, null), (prePay.PayWayOptionType, prePay.Extra));
         }
 
