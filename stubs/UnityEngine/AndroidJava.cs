@@ -15,8 +15,6 @@ namespace UnityEngine
         public string kind;
         public string member;
         public object[] args;
-
-        public override string ToString() => $"{target.className}.{member}({string.Join(", ", args)})";
     }
 
     public class AndroidJavaObject : IDisposable
@@ -37,8 +35,6 @@ namespace UnityEngine
         }
 
         public readonly string className;
-
-        public bool disposed { get; private set; }
 
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -77,7 +73,9 @@ namespace UnityEngine
 
         public IntPtr GetRawClass() => IntPtr.Zero;
 
-        public void Dispose() => disposed = true;
+        public void Dispose()
+        {
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -88,8 +88,6 @@ namespace UnityEngine
         }
 
         public static Vector3 one => new Vector3(1, 1, 1);
-
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     public enum RuntimeInitializeLoadType

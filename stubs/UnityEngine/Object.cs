@@ -285,7 +285,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public class MonoBehaviour : Behaviour

@@ -99,8 +99,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-
         public void Invoke() => listeners.ToList().ForEach(call => call());
     }
 }
