@@ -214,12 +214,12 @@ namespace CoreKit.Agent {
         #region 关联Kotlin
 
         /// <summary>
-        /// An empty result means the agent gets no Android link. The Java class name is the enum
-        /// member name plus "Agent".
+        /// An empty result, also for a config without Android agent info, means the agent gets no
+        /// Android link. The Java class name is the enum member name plus "Agent".
         /// </summary>
         private string GetAndroidAgentName(SdkAgent agent) {
             if (agent) {
-                if (agent.agentConfig?.androidAgentInfo?.androidAgent != AndroidAgentType.None) {
+                if ((agent.agentConfig?.androidAgentInfo?.androidAgent ?? AndroidAgentType.None) != AndroidAgentType.None) {
                     return "com.braronia.sdk.agent." + agent.agentConfig.androidAgentInfo.androidAgent + "Agent";
                 }
             }

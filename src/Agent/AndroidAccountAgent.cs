@@ -11,11 +11,11 @@ namespace CoreKit.Agent {
 
         /// <summary>
         /// Sends the hub's current user info, then loads every ad, so ad loading starts only after
-        /// a confirmed login.
+        /// a confirmed login. A build without an ad agent loads none.
         /// </summary>
         public override void callLoginConfirmSuccess(string extra = "") {
             Call("callLoginConfirmSuccess", AgentHub.Instance.userInfo.ToString(), extra);
-            Hub.Ad.callLoadAllAd();
+            Hub.GetAgent<BaseAdAgent>()?.callLoadAllAd();
         }
         
         public override void callLogout(string extra = "") {

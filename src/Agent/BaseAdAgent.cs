@@ -49,8 +49,8 @@ namespace CoreKit.Agent {
         
         public virtual void callShowAd(string adName, Action onAdComplete, Action onAdFail) {
             OnAdComplete[adName] = onAdComplete;
-            // The fail callback is stored under close, so it runs whenever the ad closes,
-            // including after completion.
+            // The fail callback is stored under close; a completed ad drops it, so it runs only
+            // when the ad closes without completing.
             OnAdClose[adName] = onAdFail;
         }
         #endregion
@@ -86,7 +86,7 @@ namespace CoreKit.Agent {
             var result = GetAdById(adId);
             var adName = result?.adName ?? string.Empty;
             if (OnAdClose.TryGetValue(adName, out var action)) {
-                action();
+                action?.Invoke();
                 OnAdClose.Remove(adName);
             }
         }
@@ -103,8 +103,9 @@ namespace CoreKit.Agent {
         protected virtual void recvAdComplete(string adId) {
             var result = GetAdById(adId);
             var adName = result?.adName ?? string.Empty;
+            OnAdClose.Remove(adName);
             if (OnAdComplete.TryGetValue(adName, out var action)) {
-                action();
+                action?.Invoke();
                 OnAdComplete.Remove(adName);
             }
         }

@@ -62,13 +62,14 @@ namespace CoreKit.Agent
 
         protected override void recvAdComplete(string adId)
         {
-            // Throws if no ad has been shown yet, because the delegate is still null.
-            OnAdComplete();
+            // A completed ad is no failure, so its fail callback is dropped before close.
+            OnAdClose = null;
+            OnAdComplete?.Invoke();
         }
 
         protected override void recvAdClose(string adId)
         {
-            OnAdClose();
+            OnAdClose?.Invoke();
         }
     }
 }

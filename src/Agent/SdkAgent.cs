@@ -146,7 +146,7 @@ namespace CoreKit.Agent
 
         public void CallStatic<T>(string methodName, T[] args)
         {
-            androidAgent?.CallStatic<T>(methodName, (object)args);
+            androidAgent?.CallStatic(methodName, (object)args);
         }
 
         public void CallStatic(string methodName, params object[] args)

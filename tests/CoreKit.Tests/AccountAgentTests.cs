@@ -61,6 +61,9 @@ namespace CoreKit.Tests
                 ((string)info["ServerId"], (string)info["ServerName"], (string)info["RoleId"], (string)info["RoleName"], (string)info["RoleLevel"], (string)info["UserId"]));
             Assert.Equal("extra", call.args[1]);
             Assert.Contains("ad-1", (string)Hub.Calls("callLoadAllAd").Single().args[0]);
+
+            Hub.Boot(Hub.Account(UnityAccountAgent.AndroidAccountAgent), Hub.Ad(UnityAdAgent.TradPlusGooglePlayAdAgent)).Account.callLoginConfirmSuccess();
+            Assert.Single(Hub.Calls("callLoginConfirmSuccess"));
         }
     }
 }

@@ -14,16 +14,18 @@ namespace CoreKit.Tests
             var hub = Hub.Boot(Hub.Ad(UnityAdAgent.AndroidAdAgent, Hub.AdSlot("reward", "ad-1"), Hub.AdSlot("banner", "ad-2")));
             var events = new List<string>();
 
-            hub.Ad.callShowAd("reward", () => events.Add("complete"), () => events.Add("close"));
+            hub.Ad.callShowAd("reward", () => events.Add("complete"), () => events.Add("fail"));
             hub.Ad.callEntryAdScenario("banner", "shop");
             Hub.Send(hub.Ad, "recvAdComplete", "ad-2");
             Hub.Send(hub.Ad, "recvAdComplete", "ad-1");
             Hub.Send(hub.Ad, "recvAdClose", "ad-1");
             Hub.Send(hub.Ad, "recvAdComplete", "ad-1");
+            hub.Ad.callShowAd("reward", () => events.Add("complete 2"), () => events.Add("fail 2"));
+            Hub.Send(hub.Ad, "recvAdClose", "ad-1");
 
             Assert.Equal(new object[] { "ad-1", "RewardVideo" }, Hub.Calls("callShowAd")[0].args);
             Assert.Equal(new object[] { "ad-2", "RewardVideo" }, Hub.Calls("callEntryAdScenario")[0].args);
-            Assert.Equal(new[] { "complete", "close" }, events);
+            Assert.Equal(new[] { "complete", "fail 2" }, events);
         }
 
         [Fact]
@@ -34,10 +36,12 @@ namespace CoreKit.Tests
 
             Assert.False(hub.Ad.callShowAdOrLoad("reward", null, () => notReady++));
             Assert.True(hub.Ad.callShowAdOrLoad("reward", null, () => notReady++));
+            Hub.Send(hub.Ad, "recvAdClose", "ad-1");
 
             Assert.Equal(1, notReady);
             Assert.Single(Hub.Calls("callLoadAd"));
             Assert.Equal(new object[] { "ad-1", "RewardVideo" }, Hub.Calls("callShowAd")[0].args);
+            Assert.DoesNotContain(Hub.Logs, l => l.type == UnityEngine.LogType.Exception);
         }
 
         [Fact]
@@ -51,8 +55,11 @@ namespace CoreKit.Tests
             Hub.Send(hub.Ad, "recvAdComplete", "ad-1");
             Hub.Send(hub.Ad, "recvAdClose", "ad-1");
             hub.Ad.callLoadAllAd();
+            Assert.True(hub.Ad.callShowAdOrLoad("inter", null, null));
+            Hub.Send(hub.Ad, "recvAdClose", "ad-2");
 
-            Assert.Equal(new[] { "complete 2", "close 2" }, events);
+            Assert.Equal(new[] { "complete 2" }, events);
+            Assert.DoesNotContain(Hub.Logs, l => l.type == UnityEngine.LogType.Exception);
             Assert.Single(Hub.Calls("callSyncAdConfigs"));
             Assert.True(hub.Ad.callIsAdReady("inter"));
         }

@@ -67,7 +67,7 @@ namespace CoreKit.Tests
         {
             var ads = new[] { Hub.AdSlot("reward", "ad-1") };
             var hub = Hub.Boot(false, Hub.Account(UnityAccountAgent.AndroidAccountAgent), Hub.Pay(UnityPayAgent.AndroidPayAgent),
-                Hub.Ad(UnityAdAgent.AndroidAdAgent, ads));
+                Hub.Ad(UnityAdAgent.AndroidAdAgent, ads), new SpecialAgentConfig { unityAgent = UnitySpecialAgent.AndroidSpecialAgent });
             Assert.Empty(Hub.Calls("callLinkAgent"));
 
             GameObject.Find("AgentHub").SendMessage("recvAndroidAgentCreated");
@@ -78,12 +78,20 @@ namespace CoreKit.Tests
             Assert.Equal(new object[] { "AgentHub/AndroidPayAgent_0", "{}" }, Hub.Calls("callLinkAgent")[1].args);
             Assert.Equal("[{\"adType\":\"RewardVideo\",\"adName\":\"reward\",\"adId\":\"ad-1\"}]", Hub.Calls("callSyncAdConfigs").Single().args[0]);
             Assert.All(new SdkAgent[] { hub.Account, hub.Pay, hub.Ad }, a => Assert.True(a.Linked));
+            Assert.False(hub.Special.Linked);
+            Assert.DoesNotContain(Hub.Logs, l => l.type == LogType.Exception);
 
             Assert.False(hub.Inited);
             Hub.Send(hub.Account, "recvSdkInitSuccess");
             Assert.False(hub.Inited);
             Hub.Send(hub.Pay, "recvSdkInitSuccess");
             Assert.True(hub.Inited);
+
+            Type returnType = null;
+            AndroidJavaObject.handler = (_, type) => returnType = type;
+            hub.Pay.CallStatic("setDebug", new[] { "on" });
+            Assert.Equal(new object[] { new[] { "on" } }, Hub.Calls("setDebug").Single().args);
+            Assert.Null(returnType);
         }
 
         [Fact]
