@@ -14,6 +14,8 @@ namespace CoreKit.Config
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
                                            JsonSerializer serializer)
         {
+            // A null value stays null
+            if (reader.TokenType == JsonToken.Null) return null;
             // 加载 JSON 对象
             JObject jsonObject = JObject.Load(reader);
 

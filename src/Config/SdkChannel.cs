@@ -26,9 +26,11 @@ namespace CoreKit.Config
 
         public bool Equals(SdkChannel other)
         {
-            // Throws when other is null. GetHashCode and object.Equals are not overridden, so hash
-            // collections do not use this equality.
-            return channel == other.channel;
+            return other != null && channel == other.channel;
         }
+
+        public override bool Equals(object obj) => Equals(obj as SdkChannel);
+
+        public override int GetHashCode() => channel.GetHashCode();
     }
 }

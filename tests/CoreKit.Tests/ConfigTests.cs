@@ -38,6 +38,7 @@ namespace CoreKit.Tests
             Assert.Equal(UniversalSdkType.Google, loaded.GetDefaultGrantTypeKey());
             Assert.Equal(UniversalSdkType.Google, loaded.GetDefaultPayTypeKey());
             Assert.NotEqual((byte)'{', File.ReadAllBytes(Hub.ConfigPath)[0]);
+            Assert.Equal((null, null), (JsonUtil.ParseJson<List<IGrantType>>("[null]")[0], JsonUtil.ParseJson<List<IPayType>>("[null]")[0]));
         }
 
         [Fact]
