@@ -35,14 +35,19 @@ namespace CoreKit.Util
 
                 using (HttpWebResponse myHttpWebResponse = (HttpWebResponse)response)
                 using (Stream netStream = myHttpWebResponse.GetResponseStream())
-                using (FileStream localStream = File.Open(localfile, FileMode.Create, FileAccess.Write))
+                using (FileStream localStream = File.Open(localfile + ".tmp", FileMode.Create, FileAccess.Write))
                 {
                     await netStream.CopyToAsync(localStream).ConfigureAwait(false);
                 }
+                // Only a whole download replaces the local file.
+                File.Copy(localfile + ".tmp", localfile, true);
+                File.Delete(localfile + ".tmp");
                 return true;
             }
             catch (WebException webExc)
             {
+                // The error response is released when the catch ends.
+                using var errorResponse = webExc.Response;
                 if (checkEtag)
                 {
                     var resp = webExc.Response as HttpWebResponse;

@@ -28,9 +28,8 @@ namespace CoreKit.Util
             byte[] beginBoundary = Encoding.UTF8.GetBytes("\r\n--" + boundary + "\r\n");
             byte[] endBoundary = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
 
-            // Only backslash separators are stripped, so a path with forward slashes is sent whole
-            // as the filename.
-            string fileName = path.Substring(path.LastIndexOf("\\") + 1);
+            // Both backslash and forward slash separators are stripped, leaving the bare filename.
+            string fileName = path.Substring(path.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
             StringBuilder sb = new StringBuilder();
             sb.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", fileName));

@@ -99,6 +99,11 @@ namespace CoreKit.Util
 
         private async Task postLogTextToServer(System.Collections.Generic.List<string> lines)
         {
+            // The ID, session and URL are captured before the first await, so the batch and every
+            // retry go out with the session that logged them, even if Start changes the fields.
+            var local_logId = Interlocked.Increment(ref logId).ToString();
+            var local_sessionID = sessionID;
+            var local_serverURL = serverURL;
             // do not block update
             var txt = await Task.Run(() =>
             {
@@ -108,11 +113,6 @@ namespace CoreKit.Util
             var (encoding, body) = Compress(Encoding.UTF8.GetBytes(txt));
 
             var attempts = 3;
-            // The ID, session and URL are captured once so every retry sends the same values, even
-            // if Start changes the fields in the meantime.
-            var local_logId = Interlocked.Increment(ref logId).ToString();
-            var local_sessionID = sessionID;
-            var local_serverURL = serverURL;
             // Up to 3 attempts; a reply that cannot be parsed as JSON moves on to the next
             // attempt.
             while (attempts-- > 0)
@@ -154,6 +154,7 @@ namespace CoreKit.Util
                 }
                 catch (WebException exc)
                 {
+                    exc.Response?.Dispose();
                     // Only connection-level failures are retried; HTTP error statuses and other
                     // web errors drop the batch.
                     switch (exc.Status)

@@ -74,6 +74,7 @@ namespace CoreKit.Util
         public static void Load(int index = -1)
         {
             currentIndex = index;
+            _data = null;
             try{
                 _data = JsonUtil.LoadJson<T>(GetPath(index));
             }catch(System.Exception e){

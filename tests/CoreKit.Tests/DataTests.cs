@@ -32,6 +32,9 @@ namespace CoreKit.Tests
             Assert.Equal(7, SaveData.data.score);
             SaveData.Load();
             Assert.Equal(1, SaveData.data.score);
+            File.WriteAllText(SaveData.GetPath(3), "{bad");
+            SaveData.Load(3);
+            Assert.Equal(0, SaveData.data.score);
         }
 
         [Fact]

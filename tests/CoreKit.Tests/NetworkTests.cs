@@ -2,6 +2,7 @@ using System;
 
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CoreKit.Util;
@@ -109,23 +110,22 @@ namespace CoreKit.Tests
         {
             var collector = new LogCollector();
             collector.Start(server.Url + "/log", "s1");
+            Debug.LogWarning(new string('w', 200000));
+            collector.Start(server.Url + "/log", "s2");
+            // A flush while one is still posting returns at once, so the next Stop waits for it.
+            WaitFor(() => server.Logs.Count == 1 && (int)typeof(LogCollector).GetField("isFlushing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(collector) == 0);
             Debug.Log("hello");
             collector.Label("mark");
             collector.Stop();
-            WaitFor(() => server.Logs.Count == 1);
-
-            collector.Start(server.Url + "/log", "s2");
-            Debug.LogWarning(new string('w', 600));
-            collector.Stop();
             WaitFor(() => server.Logs.Count == 2);
 
-            var small = server.Logs.First();
-            Assert.Equal(("1", "s1", false), (small.LogId, small.SessionId, small.Gzipped));
+            var large = server.Logs.First();
+            Assert.Equal(("1", "s1", true), (large.LogId, large.SessionId, large.Gzipped));
+            Assert.Contains(" W " + new string('w', 200000), large.Text);
+            var small = server.Logs.Last();
+            Assert.Equal(("2", "s2", false), (small.LogId, small.SessionId, small.Gzipped));
             Assert.Contains(" I hello", small.Text);
             Assert.Contains(" L mark", small.Text);
-            var large = server.Logs.Last();
-            Assert.Equal(("2", "s2", true), (large.LogId, large.SessionId, large.Gzipped));
-            Assert.Contains(" W " + new string('w', 600), large.Text);
         }
 
         [Fact]
