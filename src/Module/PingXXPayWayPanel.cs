@@ -244,8 +244,10 @@ namespace CoreKit.Module
 
         private void OnDestroy()
         {
-            // Clears the static task so a later LaunchPanel creates a new one and CloseView on a
-            // stale panel does nothing.
+            // A panel destroyed without CloseView still hands back its result, then clears the
+            // static task so a later LaunchPanel creates a new one and CloseView on a stale panel
+            // does nothing.
+            if (_task?.Status == System.Threading.Tasks.TaskStatus.Created) _task.Start();
             _task = null;
             Resources.UnloadAsset(atlas);
         }
