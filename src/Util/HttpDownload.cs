@@ -14,6 +14,7 @@ namespace CoreKit.Util
             // 目录不存在则创建
             FileInfo fileInfo = new FileInfo(localfile);
             fileInfo.Directory.Create();
+            string tempFile = localfile + ".tmp";
 
             try
             {
@@ -35,13 +36,13 @@ namespace CoreKit.Util
 
                 using (HttpWebResponse myHttpWebResponse = (HttpWebResponse)response)
                 using (Stream netStream = myHttpWebResponse.GetResponseStream())
-                using (FileStream localStream = File.Open(localfile + ".tmp", FileMode.Create, FileAccess.Write))
+                using (FileStream localStream = File.Open(tempFile, FileMode.Create, FileAccess.Write))
                 {
                     await netStream.CopyToAsync(localStream).ConfigureAwait(false);
                 }
                 // Only a whole download replaces the local file.
-                File.Copy(localfile + ".tmp", localfile, true);
-                File.Delete(localfile + ".tmp");
+                File.Copy(tempFile, localfile, true);
+                File.Delete(tempFile);
                 return true;
             }
             catch (WebException webExc)
