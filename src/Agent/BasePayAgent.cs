@@ -50,18 +50,18 @@ namespace CoreKit.Agent {
         }
 
         protected virtual void recvPayFail(string arg) {
-            var paramRepayInfo = ConvertArgToPurchaseInfo(arg);
-            Hub.Callback.OnPayFail(paramRepayInfo, this);
+            var purchaseInfo = ConvertArgToPurchaseInfo(arg);
+            Hub.Callback.OnPayFail(purchaseInfo, this);
         }
 
         protected virtual void recvPayCancel(string arg) {
-            var paramRepayInfo = ConvertArgToPurchaseInfo(arg);
-            Hub.Callback.OnPayCancel(paramRepayInfo, this);
+            var purchaseInfo = ConvertArgToPurchaseInfo(arg);
+            Hub.Callback.OnPayCancel(purchaseInfo, this);
         }
 
         protected virtual void recvPayUnknown(string arg) {
-            var paramRepayInfo = ConvertArgToPurchaseInfo(arg);
-            Hub.Callback.OnPayUnknown(paramRepayInfo, this);
+            var purchaseInfo = ConvertArgToPurchaseInfo(arg);
+            Hub.Callback.OnPayUnknown(purchaseInfo, this);
         }
 
         #endregion
@@ -120,8 +120,8 @@ namespace CoreKit.Agent {
         /// Restored orders are parsed like purchases and reported as a restore success.
         /// </summary>
         protected virtual void recvRestoreOrder(string arg) {
-            var paramRepayInfo = ConvertArgToPurchaseInfo(arg);
-            Hub.Callback.OnRestoreSuccess(paramRepayInfo, this);
+            var purchaseInfo = ConvertArgToPurchaseInfo(arg);
+            Hub.Callback.OnRestoreSuccess(purchaseInfo, this);
         }
         #endregion
 
