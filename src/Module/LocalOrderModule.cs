@@ -213,8 +213,8 @@ namespace CoreKit.Module
             // Uses the local-time epoch so that round trips through GetTime give back the same
             // local clock time.
             DateTime d1970 = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            TimeSpan elapsedTicks = time - d1970;
-            return (long)elapsedTicks.TotalMilliseconds;
+            TimeSpan elapsed = time - d1970;
+            return (long)elapsed.TotalMilliseconds;
         }
     }
 }

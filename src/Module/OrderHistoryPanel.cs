@@ -73,9 +73,9 @@ namespace CoreKit.Module
                     return item;
                 }
             }
-            var proto = Instantiate(_orderItemProto, _itemContainer).GetComponent<OrderItem>();
-            proto.gameObject.SetActive(true);
-            return proto;
+            var newItem = Instantiate(_orderItemProto, _itemContainer).GetComponent<OrderItem>();
+            newItem.gameObject.SetActive(true);
+            return newItem;
         }
 
         public void OnClick_Close()

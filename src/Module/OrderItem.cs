@@ -61,10 +61,8 @@ namespace CoreKit.Module
         public static DateTime GetTime(long timeStamp)
         {
             DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            // Converts milliseconds to ticks: 1 ms is 10000 ticks.
-            long lTime = timeStamp * 10000;
-            TimeSpan toNow = new TimeSpan(lTime);
-            return dtStart.Add(toNow);
+            // Converts milliseconds to ticks.
+            return dtStart.Add(new TimeSpan(timeStamp * TimeSpan.TicksPerMillisecond));
         }
     }
 }

@@ -69,9 +69,9 @@ namespace CoreKit.Module
                 }
             );
 
-            // The prefab is expected to carry this component. The return value is not needed
-            // because Awake and Start run on the instantiated copy.
-            var gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/PingXXPayWayPanel4"), parentTransform);
+            // The prefab is expected to carry this component. Awake and Start run on the
+            // instantiated copy.
+            Instantiate(Resources.Load<GameObject>("Prefabs/PingXXPayWayPanel4"), parentTransform);
 
             return _task;
         }
@@ -83,7 +83,7 @@ namespace CoreKit.Module
             {
                 screenAdaptComponent.scaleOfLandScape = Vector3.one;
                 // Portrait scale grows with the aspect ratio, for example 1920/1080 + 0.2 ≈ 1.98.
-                var scaleRate = (float) Screen.height / (float) Screen.width + 0.2f;
+                var scaleRate = (float) Screen.height / Screen.width + 0.2f;
 
                 screenAdaptComponent.scaleOfPortrait = new Vector3(scaleRate, scaleRate, 1);
 
@@ -112,26 +112,26 @@ namespace CoreKit.Module
             // Select yields one entry per pay agent config, with null for agents that are not
             // PingXX. The sequence itself is never null, so the check below does not catch a
             // missing PingXX entry.
-            var valueString = SdkConfigManager.gameConfig.Distro.BuildConfig.payAgentConfigs
+            var payAgentParams = SdkConfigManager.gameConfig.Distro.BuildConfig.payAgentConfigs
                 .Select(a =>
                 {
-                    if ((UnityPayAgent) a.unityAgentEnum == UnityPayAgent.PingXXPayAgent) return a.sdkParams;
+                    if (a.unityAgent == UnityPayAgent.PingXXPayAgent) return a.sdkParams;
                     return null;
                 });
 
 
-            if (valueString == null)
+            if (payAgentParams == null)
             {
                 Debug.LogError("在PingXX的配置下未找到");
                 return;
             }
 
             // If several PingXX entries carry "payway", the last one wins.
-            foreach (var dataStr in valueString)
+            foreach (var sdkParams in payAgentParams)
             {
-                if (dataStr != null && dataStr.ContainsKey("payway"))
+                if (sdkParams != null && sdkParams.ContainsKey("payway"))
                 {
-                    payway = dataStr["payway"];
+                    payway = sdkParams["payway"];
                 }
             }
 
@@ -186,15 +186,15 @@ namespace CoreKit.Module
 
             // The template "UnitBtn" is cloned under the same Center node, and each clone is
             // activated explicitly.
-            var delBtn = GameObject.Instantiate(unit, m_CenterNode);
-            delBtn.SetActive(true);
-            delBtn.transform.localScale = Vector3.one;
-            delBtn.transform.GetComponentInChildren<Text>().text = payWayConfigInfo.Name;
-            var image = delBtn.transform.GetComponent<Image>();
+            var payWayBtn = GameObject.Instantiate(unit, m_CenterNode);
+            payWayBtn.SetActive(true);
+            payWayBtn.transform.localScale = Vector3.one;
+            payWayBtn.transform.GetComponentInChildren<Text>().text = payWayConfigInfo.Name;
+            var image = payWayBtn.transform.GetComponent<Image>();
             // atlas may be null after the warning above, and GetSprite would then throw.
             image.sprite = atlas.GetSprite(payWayConfigInfo.spriteName);
-            delBtn.name = payWayConfigInfo.Name;
-            delBtn.transform.GetComponent<Button>()
+            payWayBtn.name = payWayConfigInfo.Name;
+            payWayBtn.transform.GetComponent<Button>()
                 .onClick.AddListener(() =>
                 {
                     _pingppExtra.Channel = payWayConfigInfo.PayWay;
