@@ -26,7 +26,7 @@ namespace CoreKit.Config
             // Rebuilds the attribute as source text, for example keys a and b give
             // [RequireAppParamAttribute("a", "b")]. Keys are not escaped, so a quote inside a key
             // would break the generated code.
-            string[] keyArgs = keys.Select((a) => "\"" + $"{a}" + "\"").ToArray();
+            string[] keyArgs = keys.Select((a) => $"\"{a}\"").ToArray();
             string args = String.Join(", ", keyArgs);
             return "[" + GetType().Name + "(" + args + ")]";
         }
@@ -47,7 +47,7 @@ namespace CoreKit.Config
 
         public string GetDeclareCode()
         {
-            string[] keyArgs = keys.Select((a) => "\"" + $"{a}" + "\"").ToArray();
+            string[] keyArgs = keys.Select((a) => $"\"{a}\"").ToArray();
             string args = String.Join(", ", keyArgs);
             return "[" + GetType().Name + "(" + args + ")]";
         }
@@ -68,7 +68,7 @@ namespace CoreKit.Config
 
         public string GetDeclareCode()
         {
-            string[] keyArgs = keys.Select((a) => "\"" + $"{a}" + "\"").ToArray();
+            string[] keyArgs = keys.Select((a) => $"\"{a}\"").ToArray();
             string args = String.Join(", ", keyArgs);
             return "[" + GetType().Name + "(" + args + ")]";
         }

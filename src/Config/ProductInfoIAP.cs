@@ -56,7 +56,7 @@ namespace CoreKit.Config
                 if (price <= 0) return "";
                 // Price is in cents, for example 1999 gives "19.99". The text is formatted with
                 // the current culture's decimal separator.
-                return (((float) price) / 100.0f).ToString("F2");
+                return (price / 100.0f).ToString("F2");
             }
         }
 
