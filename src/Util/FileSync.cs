@@ -50,11 +50,11 @@ namespace CoreKit.Util
         {
             var syncResults = await SyncFileWithServer(remoteUrl, syncFolder).ConfigureAwait(false);
             var downloadedFiles = new List<string>();
-            foreach (var dp in syncResults.Keys)
+            foreach (var localPath in syncResults.Keys)
             {
-                if (syncResults[dp] == FileSyncResult.Downloaded)
+                if (syncResults[localPath] == FileSyncResult.Downloaded)
                 {
-                    downloadedFiles.Add(dp);
+                    downloadedFiles.Add(localPath);
                 }
             }
 
@@ -157,9 +157,9 @@ namespace CoreKit.Util
             if (FileUtil.GetMD5HashFromFile(localName).ToLower() != md5.ToLower())
             {
                 string tmpName = localName + "_2";
-                var getData = await HttpDownload.Download(fileUrl, tmpName, false, 2).ConfigureAwait(false);
+                var downloaded = await HttpDownload.Download(fileUrl, tmpName, false, 2).ConfigureAwait(false);
                 //ONLY CREATE FILE WHEN DOWNLOAD DONE!
-                if (getData)
+                if (downloaded)
                 {
                     File.Delete(localName);
                     File.Move(tmpName, localName);

@@ -18,7 +18,7 @@ namespace CoreKit.Util
 
             try
             {
-                HttpWebRequest myHttpWebRequest = (HttpWebRequest)WebRequest.CreateHttp(url);
+                HttpWebRequest myHttpWebRequest = WebRequest.CreateHttp(url);
                 // keep alive saves about 50 ms
                 myHttpWebRequest.KeepAlive = true;
                 // enable response decompression
@@ -32,10 +32,8 @@ namespace CoreKit.Util
                     // ETags for 304 replies to work.
                     myHttpWebRequest.Headers.Add(HttpRequestHeader.IfNoneMatch, localMD5.ToUpper());
                 }
-                WebResponse response = await myHttpWebRequest.GetResponseAsync().ConfigureAwait(false);
-
-                using (HttpWebResponse myHttpWebResponse = (HttpWebResponse)response)
-                using (Stream netStream = myHttpWebResponse.GetResponseStream())
+                using (WebResponse response = await myHttpWebRequest.GetResponseAsync().ConfigureAwait(false))
+                using (Stream netStream = response.GetResponseStream())
                 using (FileStream localStream = File.Open(tempFile, FileMode.Create, FileAccess.Write))
                 {
                     await netStream.CopyToAsync(localStream).ConfigureAwait(false);

@@ -31,9 +31,7 @@ namespace CoreKit.Util
             // Both backslash and forward slash separators are stripped, leaving the bare filename.
             string fileName = path.Substring(path.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 
-            StringBuilder sb = new StringBuilder();
-            sb.Append(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", fileName));
-            byte[] fileHeader = Encoding.UTF8.GetBytes(sb.ToString());
+            byte[] fileHeader = Encoding.UTF8.GetBytes(string.Format("Content-Disposition:form-data;name=\"file\";filename=\"{0}\"\r\nContent-Type:application/octet-stream\r\n\r\n", fileName));
 
             // The whole file is read into memory before the request stream is opened.
             byte[] fileContent = FileUtil.ReadByte(path);
@@ -48,9 +46,9 @@ namespace CoreKit.Util
 
             // Blocks the calling thread until the server replies, and throws on network or HTTP
             // errors.
-            using (WebResponse s = req.GetResponse())
+            using (WebResponse response = req.GetResponse())
             {
-                using (StreamReader sr = new StreamReader(s.GetResponseStream(), Encoding.UTF8))
+                using (StreamReader sr = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
                     result = sr.ReadToEnd();
                 }

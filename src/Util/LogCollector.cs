@@ -57,8 +57,7 @@ namespace CoreKit.Util
             // the next flush.
             while (true)
             {
-                var rst = logLines.TryDequeue(out var line);
-                if (!rst)
+                if (!logLines.TryDequeue(out var line))
                 {
                     break;
                 }
