@@ -59,12 +59,12 @@ namespace CoreKit.Agent
 
         public override void callShowHistoryOrder(string[] records)
         {
-            using (var productController = new AndroidJavaClass("com.braroniasdk.purchaserecorder.PurchaseManager"))
+            using (var purchaseManager = new AndroidJavaClass("com.braroniasdk.purchaserecorder.PurchaseManager"))
             {
                 // The current activity is passed in, so the native record UI has a host.
-                using (var jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-                using (var mainActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-                    productController.CallStatic("showInfos", mainActivity, records);
+                using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (var mainActivity = player.GetStatic<AndroidJavaObject>("currentActivity"))
+                    purchaseManager.CallStatic("showInfos", mainActivity, records);
             }
         }
 
