@@ -49,7 +49,7 @@ namespace CoreKit.Util
                 using var errorResponse = webExc.Response;
                 if (checkEtag)
                 {
-                    var resp = webExc.Response as HttpWebResponse;
+                    var resp = errorResponse as HttpWebResponse;
                     // Not Modified reaches here as a WebException, and it counts as success
                     // because the local copy is still current.
                     if (resp?.StatusCode == HttpStatusCode.NotModified)
