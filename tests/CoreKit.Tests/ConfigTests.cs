@@ -82,8 +82,6 @@ namespace CoreKit.Tests
             Assert.True(config.Distro.IsBlendDistro());
         }
 
-        static AndroidAgentInfo Android(AndroidAgentType type, string version) => new() { androidAgent = type, version = version };
-
         [Fact]
         public void BuildConfigTagsTrimAndWrappers()
         {
@@ -94,10 +92,10 @@ namespace CoreKit.Tests
                 legacyIcon = " icon ",
                 tags = { "ShowDebugLog" },
                 appParams = { [" k "] = " v " },
-                specialAgentConfigs = { new SpecialAgentConfig { androidAgentInfo = Android(AndroidAgentType.KuaiShouSpecial, "3") } },
+                specialAgentConfigs = { new SpecialAgentConfig { androidAgentInfo = Hub.Android(AndroidAgentType.KuaiShouSpecial, "3") } },
                 adAgentConfigs = { AdAgentConfig.Empty },
-                payAgentConfigs = { new PayAgentConfig { androidAgentInfo = Android(AndroidAgentType.GooglePlayPay, "2") } },
-                accountAgentConfigs = { new AccountAgentConfig { androidAgentInfo = Android(AndroidAgentType.BiliBiliAccount, "1") } },
+                payAgentConfigs = { new PayAgentConfig { androidAgentInfo = Hub.Android(AndroidAgentType.GooglePlayPay, "2") } },
+                accountAgentConfigs = { new AccountAgentConfig { androidAgentInfo = Hub.Android(AndroidAgentType.BiliBiliAccount, "1") } },
             };
 
             Assert.True(build.HasTag(BaseChannelTag.International));

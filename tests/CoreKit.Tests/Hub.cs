@@ -47,7 +47,7 @@ namespace CoreKit.Tests
             return AgentHub.Instance;
         }
 
-        static AndroidAgentInfo Android(AndroidAgentType type) => new() { androidAgent = type, version = "1.0" };
+        internal static AndroidAgentInfo Android(AndroidAgentType type, string version = "1.0") => new() { androidAgent = type, version = version };
 
         public static AccountAgentConfig Account(UnityAccountAgent agent, AndroidAgentType android = AndroidAgentType.KuaiShouAccount) =>
             new() { unityAgent = agent, androidAgentInfo = Android(android), sdkParams = { ["appId"] = "a1" } };
